@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SolvoVel.Tests
+{
+    /// <summary>
+    /// Starts the real program with Program.Main and works its windows from timers that tick inside
+    /// the modal loops, closing every window after the job.
+    /// </summary>
+    static class ProgramRun
+    {
+        private static Exception error;
+
+        public static void run(Action<Form1> job)
+        {
+            error = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                guard(() => job(Application.OpenForms.OfType<Form1>().First()));
+                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    form.Close();
+            };
+            timer.Start();
+            typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>Acts on the next window that opens over the main window, then closes it.</summary>
+        public static void onDialog(Action<Form> act)
+        {
+            int openBefore = Application.OpenForms.Count;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                if (Application.OpenForms.Count <= openBefore)
+                    return;
+                timer.Stop();
+                Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
+                guard(() => act(dialog));
+                if (!dialog.IsDisposed && dialog.Visible)
+                    dialog.Close();
+            };
+            timer.Start();
+        }
+
+        public static T find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        private static void guard(Action act)
+        {
+            try { act(); }
+            catch (Exception e) { error = error ?? e; }
+        }
+    }
+}
