@@ -52,6 +52,16 @@ namespace SolvoVel.Tests
             timer.Start();
         }
 
+        /// <summary>Types the path into the next file dialog and presses its Open or Save button.</summary>
+        public static void chooseFile(string path)
+        {
+            onDialog(dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+        }
+
         public static T find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];
