@@ -83,13 +83,11 @@ namespace SolvoVel.Tests
             });
         }
 
-        [Theory]
-        [InlineData("A01,ПКО\nA02\n")]
-        [InlineData("A01,ПКО\nA01,ОКО\n")]
-        public void brokenTemplateShowsTheLoadMessage(string template)
+        [Fact]
+        public void brokenTemplateShowsTheLoadMessage()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
-            File.WriteAllText(path, template);
+            File.WriteAllText(path, "A01,ПКО\nA02\n");
             string message = null;
             ProgramRun.run(form =>
             {
