@@ -166,7 +166,8 @@ namespace SolvoVel
             plateGrid.Name = "plateGrid";
             plateGrid.ReadOnly = true;
             plateGrid.RowHeadersWidth = 50;
-            plateGrid.Size = new Size(782, 222);
+            plateGrid.ScrollBars = ScrollBars.None;
+            plateGrid.Size = new Size(782, 201);
             plateGrid.TabIndex = 0;
             // 
             // sampleName_TextBox
