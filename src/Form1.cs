@@ -48,7 +48,6 @@ namespace SolvoVel
             resultsGrid.Rows.Clear();
             foreach (string line in results)
                 resultsGrid.Rows.Add(line.Split(';'));
-            applyResultsTableSettings();
         }
 
         private void applyResultsTableSettings()

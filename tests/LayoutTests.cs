@@ -92,7 +92,7 @@ namespace SolvoVel.Tests
             ProgramRun.run(form =>
             {
                 ProgramRun.chooseFile(path);
-                ProgramRun.onDialog(box => message = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                ProgramRun.onDialog<Form>(box => message = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
                 ProgramRun.find<Button>(form, "loadLayout_Button").PerformClick();
             });
             Assert.StartsWith("Не удалось загрузить шаблон " + Path.GetFileNameWithoutExtension(path), message);

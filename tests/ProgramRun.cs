@@ -34,20 +34,20 @@ namespace SolvoVel.Tests
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
 
-        /// <summary>Acts on the next window that opens over the main window, then closes it.</summary>
-        public static void onDialog(Action<Form> act)
+        /// <summary>Acts on the newest window of type T that opens over the main window, then closes every window over it.</summary>
+        public static void onDialog<T>(Action<T> act) where T : Form
         {
             int openBefore = Application.OpenForms.Count;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                if (Application.OpenForms.Count <= openBefore)
+                T dialog = Application.OpenForms.Cast<Form>().Skip(openBefore).OfType<T>().LastOrDefault();
+                if (dialog == null)
                     return;
                 timer.Stop();
-                Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
                 guard(() => act(dialog));
-                if (!dialog.IsDisposed && dialog.Visible)
-                    dialog.Close();
+                foreach (Form form in Application.OpenForms.Cast<Form>().Skip(openBefore).Reverse().ToList())
+                    form.Close();
             };
             timer.Start();
         }
@@ -55,7 +55,7 @@ namespace SolvoVel.Tests
         /// <summary>Types the path into the next file dialog and presses its Open or Save button.</summary>
         public static void chooseFile(string path)
         {
-            onDialog(dialog =>
+            onDialog<Form>(dialog =>
             {
                 dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 ((Button)dialog.AcceptButton).PerformClick();
