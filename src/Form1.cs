@@ -48,6 +48,7 @@ namespace SolvoVel
             resultsGrid.Rows.Clear();
             foreach (string line in results)
                 resultsGrid.Rows.Add(line.Split(';'));
+            resultsGrid.AutoResizeColumns();
         }
 
         private void applyResultsTableSettings()

@@ -199,6 +199,7 @@ namespace SolvoVel.Tests
             Func<Form1, Bitmap> printedPage = form =>
             {
                 Bitmap page = new Bitmap(1100, 850);
+                page.SetResolution(100, 100);
                 ProgramRun.onDialog<PrintPreviewDialog>(preview =>
                 {
                     using (Graphics graphics = Graphics.FromImage(page))
