@@ -20,21 +20,13 @@ namespace SolvoVel.Tests
         public static void run(Action<Form1> job)
         {
             error = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                timer.Stop();
-                guard(() => job(Application.OpenForms.OfType<Form1>().First()));
-                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
-                    form.Close();
-            };
-            timer.Start();
+            onDialog(job);
             typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
 
-        /// <summary>Acts on the newest window of type T that opens over the main window, then closes every window over it.</summary>
+        /// <summary>Acts on the newest window of type T that opens over those open now, then closes every window over those.</summary>
         public static void onDialog<T>(Action<T> act) where T : Form
         {
             int openBefore = Application.OpenForms.Count;

@@ -78,25 +78,16 @@ namespace SolvoVel.Tests
         private static readonly object[] PCO = { "A01", "ПКО", 20, 19 };
         private static readonly object[] OKO = { "A02", "ОКО", 0, 0 };
 
-        [Fact]
-        public void csvExportFillsThePlate()
+        [Theory]
+        [InlineData(".csv", csvExport)]
+        [InlineData(".xml", xmlExport)]
+        public void exportFillsThePlate(string extension, string export)
         {
             ProgramRun.run(form =>
             {
-                openResults(form, ".csv", csvExport);
+                openResults(form, extension, export);
                 Assert.Equal(new[] { "ПКО", "ОКО", "Образец 1", "Образец 2", "Образец 3", "" }, plateNames(form, "A01", "A02", "A03", "A04", "B01", "H12"));
                 Assert.Equal(new[] { 22F, 28F, 0F }, new[] { Program.plateWells["A03"].hex, Program.plateWells["A03"].fam, Program.plateWells["A04"].fam });
-            });
-        }
-
-        [Fact]
-        public void xmlExportFillsThePlate()
-        {
-            ProgramRun.run(form =>
-            {
-                openResults(form, ".xml", xmlExport);
-                Assert.Equal(new[] { "ПКО", "ОКО", "Образец 1", "Образец 2", "Образец 3", "" }, plateNames(form, "A01", "A02", "A03", "A04", "B01", "H12"));
-                Assert.Equal(new[] { 20F, 19F, 0F }, new[] { Program.plateWells["A01"].hex, Program.plateWells["A01"].fam, Program.plateWells["A04"].fam });
             });
         }
 
