@@ -8,26 +8,16 @@ namespace SolvoVel.Tests
 {
     public class LayoutTests
     {
-        private static DataGridViewCell cellOf(DataGridView plate, string wellId)
+        private static void select(Form1 form, params string[] wellIds)
         {
-            return plate[int.Parse(wellId.Substring(1)) - 1, "ABCDEFGH".IndexOf(wellId[0])];
-        }
-
-        private static void select(DataGridView plate, params string[] wellIds)
-        {
-            plate.ClearSelection();
+            ProgramRun.find<DataGridView>(form, "plateGrid").ClearSelection();
             foreach (string wellId in wellIds)
-                cellOf(plate, wellId).Selected = true;
-        }
-
-        private static string cell(DataGridView plate, string wellId)
-        {
-            return Convert.ToString(cellOf(plate, wellId).Value);
+                ProgramRun.plateCell(form, wellId).Selected = true;
         }
 
         private static void name(Form1 form, string sampleName, params string[] wellIds)
         {
-            select(ProgramRun.find<DataGridView>(form, "plateGrid"), wellIds);
+            select(form, wellIds);
             ProgramRun.find<TextBox>(form, "sampleName_TextBox").Text = sampleName;
             ProgramRun.find<Button>(form, "setSource_Button").PerformClick();
         }
@@ -37,11 +27,10 @@ namespace SolvoVel.Tests
         {
             ProgramRun.run(form =>
             {
-                DataGridView plate = ProgramRun.find<DataGridView>(form, "plateGrid");
                 name(form, "Образец 1", "A01", "A02", "B03");
-                select(plate, "A02");
+                select(form, "A02");
                 ProgramRun.find<Button>(form, "clear_Button").PerformClick();
-                Assert.Equal(new[] { "Образец 1", "", "Образец 1" }, new[] { "A01", "A02", "B03" }.Select(w => cell(plate, w)));
+                Assert.Equal(new[] { "Образец 1", "", "Образец 1" }, ProgramRun.plateNames(form, "A01", "A02", "B03"));
                 Assert.Equal("Образец 1", Program.plateLayout["B03"]);
                 Assert.Equal("", Program.plateLayout["A02"]);
             });
@@ -52,13 +41,13 @@ namespace SolvoVel.Tests
         {
             ProgramRun.run(form =>
             {
-                DataGridView plate = ProgramRun.find<DataGridView>(form, "plateGrid");
                 name(form, "Образец 1", "A01", "H12");
                 name(form, "ПКО", "C05");
-                plate.CurrentCell = plate[11, 7];
+                DataGridViewCell current = ProgramRun.plateCell(form, "H12");
+                current.DataGridView.CurrentCell = current;
                 ProgramRun.find<TextBox>(form, "sampleName_TextBox").Text = "Образец 2";
                 ProgramRun.find<Button>(form, "rename_Button").PerformClick();
-                Assert.Equal(new[] { "Образец 2", "Образец 2", "ПКО" }, new[] { "A01", "H12", "C05" }.Select(w => cell(plate, w)));
+                Assert.Equal(new[] { "Образец 2", "Образец 2", "ПКО" }, ProgramRun.plateNames(form, "A01", "H12", "C05"));
             });
         }
 
@@ -75,10 +64,9 @@ namespace SolvoVel.Tests
             });
             ProgramRun.run(form =>
             {
-                DataGridView plate = ProgramRun.find<DataGridView>(form, "plateGrid");
                 ProgramRun.chooseFile(path);
                 ProgramRun.find<Button>(form, "loadLayout_Button").PerformClick();
-                Assert.Equal(new[] { "Образец 1", "Образец 1", "ПКО", "" }, new[] { "A01", "D07", "H12", "B01" }.Select(w => cell(plate, w)));
+                Assert.Equal(new[] { "Образец 1", "Образец 1", "ПКО", "" }, ProgramRun.plateNames(form, "A01", "D07", "H12", "B01"));
                 Assert.Equal(96, Program.plateLayout.Count);
             });
         }

@@ -54,6 +54,17 @@ namespace SolvoVel.Tests
             });
         }
 
+        /// <summary>The plate cell of a well: row letter A-H, column 01-12.</summary>
+        public static DataGridViewCell plateCell(Form1 form, string wellId)
+        {
+            return find<DataGridView>(form, "plateGrid")[int.Parse(wellId.Substring(1)) - 1, "ABCDEFGH".IndexOf(wellId[0])];
+        }
+
+        public static string[] plateNames(Form1 form, params string[] wellIds)
+        {
+            return wellIds.Select(w => Convert.ToString(plateCell(form, w).Value)).ToArray();
+        }
+
         public static T find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];

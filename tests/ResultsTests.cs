@@ -43,12 +43,6 @@ namespace SolvoVel.Tests
             ProgramRun.find<Button>(form, "openResults_Button").PerformClick();
         }
 
-        private static string[] plateNames(Form1 form, params string[] wellIds)
-        {
-            DataGridView plate = ProgramRun.find<DataGridView>(form, "plateGrid");
-            return wellIds.Select(w => Convert.ToString(plate[int.Parse(w.Substring(1)) - 1, "ABCDEFGH".IndexOf(w[0])].Value)).ToArray();
-        }
-
         private static string[] resultRows(Form1 form)
         {
             return ProgramRun.find<DataGridView>(form, "resultsGrid").Rows.Cast<DataGridViewRow>()
@@ -86,7 +80,7 @@ namespace SolvoVel.Tests
             ProgramRun.run(form =>
             {
                 openResults(form, extension, export);
-                Assert.Equal(new[] { "ПКО", "ОКО", "Образец 1", "Образец 2", "Образец 3", "" }, plateNames(form, "A01", "A02", "A03", "A04", "B01", "H12"));
+                Assert.Equal(new[] { "ПКО", "ОКО", "Образец 1", "Образец 2", "Образец 3", "" }, ProgramRun.plateNames(form, "A01", "A02", "A03", "A04", "B01", "H12"));
                 Assert.Equal(new[] { 22F, 28F, 0F }, new[] { Program.plateWells["A03"].hex, Program.plateWells["A03"].fam, Program.plateWells["A04"].fam });
             });
         }
