@@ -123,6 +123,8 @@ namespace SolvoVel.Tests
                 // Two ПКО wells: the HEX limit for samples is 4 cycles past their mean (21 here).
                 Assert.Equal(new[] { "ПКО: Прошел", "ОКО: Прошел", "Образец: Отрицательный" },
                     analyse(form, PCO, new object[] { "A03", "ПКО", 22, 19 }, OKO, new object[] { "A04", "Образец", 24.5, 0 }));
+                // Two ПКО wells: the second failing fails the control.
+                Assert.Equal(new[] { "ПКО: Не прошел", "ОКО: Прошел" }, analyse(form, PCO, new object[] { "A03", "ПКО", 20, 21 }, OKO));
             });
         }
 
