@@ -225,8 +225,8 @@ namespace SolvoVel
             Dictionary<string, List<float>> plateData = new Dictionary<string, List<float>> { };
 
             string samplesResult = "";
-            bool positiveOKO = false;
             bool passedOKO = false;
+            bool passedPCO = false;
             bool PCO_hex = false;
             bool PCO_fam = false;
             float PCO_HEX = 0;
@@ -258,7 +258,7 @@ namespace SolvoVel
             // результаты ПКО
             PCO_hex = false;
             PCO_fam = false;
-            passedOKO = false;
+            passedPCO = false;
             samplesResult = "ПКО;";
             if (plateData.ContainsKey("ПКО"))
             {
@@ -285,7 +285,7 @@ namespace SolvoVel
                     PCO_FAM = plateData["ПКО"][1];
                 }
                 if (PCO_hex && PCO_fam && plateData["ПКО"][1] - plateData["ПКО"][0] <= TO)
-                    passedOKO = true;
+                    passedPCO = true;
                 if (plateData["ПКО"].Count() > 2)
                 {
                     PCO_hex = false;
@@ -303,10 +303,10 @@ namespace SolvoVel
                         PCO_FAM = plateData["ПКО"][1] != 0.0 && plateData["ПКО"][1] <= QCfam ? (plateData["ПКО"][1] + plateData["ПКО"][3]) / 2.0F : plateData["ПКО"][3];
                     }
                     if (!(PCO_hex && PCO_fam && plateData["ПКО"][3] - plateData["ПКО"][2] <= TO))
-                        passedOKO = false;
+                        passedPCO = false;
                 }
 
-                if (passedOKO)
+                if (passedPCO)
                     samplesResult += "Прошел;";
                 else
                     samplesResult += "Не прошел;Возможны ошибки постановки ПЦР, наличие ингибиторов, деградация ПЦР смеси и/или деградация ПКО";
@@ -320,7 +320,7 @@ namespace SolvoVel
                 results.Add(samplesResult);
             // результаты ОКО
             samplesResult = "ОКО;";
-            positiveOKO = false;
+            passedOKO = false;
             // This relies on the positive control having been processed first, because the limits
             // use PCO_HEX and PCO_FAM. Without a positive control both stay 0 and the limit
             // becomes 6 cycles.
@@ -340,17 +340,17 @@ namespace SolvoVel
                             {
                                 if (plateData["ОКО"][3] == 0.0 || plateData["ОКО"][3] > PCO_FAM + 6)
                                 {
-                                    positiveOKO = true;
+                                    passedOKO = true;
                                 }
                             }
                         }
                         else
                         {
-                            positiveOKO = true;
+                            passedOKO = true;
                         }
                     }
                 }
-                if (positiveOKO)
+                if (passedOKO)
                     samplesResult += "Прошел;";
                 else
                     samplesResult += "Не прошел;Возможна контаминация";
@@ -364,7 +364,7 @@ namespace SolvoVel
                 results.Add(samplesResult);
 
             // результаты образцов
-            if (passedOKO && positiveOKO)
+            if (passedPCO && passedOKO)
                 generalComment += "Данные пригодны.";
             else
                 generalComment = "Данные не пригодны!";
