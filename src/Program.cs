@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Windows.Forms;
-using System.Xml.Serialization;
 
 namespace SolvoVel
 {
@@ -150,7 +149,6 @@ namespace SolvoVel
         public static void setPlatePath(string filePath)
         {
             platePath = filePath;
-            CSVReader myCSVReader = new CSVReader();
             plateWells = myCSVReader.readFile(platePath);
             for (int i = 0; i < plateLayout.Count; i++)
             {
