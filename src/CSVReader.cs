@@ -29,7 +29,7 @@ namespace SolvoVel
                     int cqIndex = 0;
                     int sampleIndex = 0;
                     int targetIndex = 0;
-                    char space = ';';
+                    char delimiter = ';';
                     Console.WriteLine("Файл в формате csv");
                     while (!rd.EndOfStream)
                     {
@@ -45,8 +45,8 @@ namespace SolvoVel
                                 // The delimiter is the character right after "Well" in the header,
                                 // so "Well;Fluor;…" gives ';' and "Well,Fluor,…" gives ','. If
                                 // "Well" ends the header line, ElementAt throws.
-                                space = line.ElementAt(well);
-                                string[] splitLine = line.Split(space);
+                                delimiter = line.ElementAt(well);
+                                string[] splitLine = line.Split(delimiter);
                                 for (int i = 0; i < splitLine.Length; i++)
                                 {
                                     switch (splitLine[i])
@@ -79,7 +79,7 @@ namespace SolvoVel
                         }
                         else
                         {
-                            string[] splitLine = line.Split(space);
+                            string[] splitLine = line.Split(delimiter);
                             // Each well appears on several rows, one per fluor. The first row
                             // creates the record and fixes its content, and later rows only fill
                             // channels.
