@@ -41,11 +41,11 @@ namespace SolvoVel
                         {
                             if (line.Contains("Well") && line.Contains("Fluor") && line.Contains("Target") && line.Contains("Sample") && line.Contains("Cq"))
                             {
-                                int well = line.IndexOf("Well") + 4;
+                                int delimiterIndex = line.IndexOf("Well") + 4;
                                 // The delimiter is the character right after "Well" in the header,
                                 // so "Well;Fluor;…" gives ';' and "Well,Fluor,…" gives ','. If
                                 // "Well" ends the header line, ElementAt throws.
-                                delimiter = line.ElementAt(well);
+                                delimiter = line.ElementAt(delimiterIndex);
                                 string[] splitLine = line.Split(delimiter);
                                 for (int i = 0; i < splitLine.Length; i++)
                                 {
