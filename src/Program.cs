@@ -179,16 +179,16 @@ namespace SolvoVel
         /// </summary>
         private static string dataInResults(List<float> dataList)
         {
-            string minData = string.Format("{0:0.0}", dataList[1]);
+            string dataText = string.Format("{0:0.0}", dataList[1]);
             if (dataList.Count > 2)
             {
-                minData += " | " + string.Format("{0:0.0}", dataList[3]) + ";" + string.Format("{0:0.0}", dataList[0]) + " | " + string.Format("{0:0.0}", dataList[2]);
+                dataText += " | " + string.Format("{0:0.0}", dataList[3]) + ";" + string.Format("{0:0.0}", dataList[0]) + " | " + string.Format("{0:0.0}", dataList[2]);
             }
             else
             {
-                minData += ";" + string.Format("{0:0.0}", dataList[0]);
+                dataText += ";" + string.Format("{0:0.0}", dataList[0]);
             }
-            return minData;
+            return dataText;
 
         }
 
