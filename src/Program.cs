@@ -291,14 +291,15 @@ namespace SolvoVel
                     if (plateData["ПКО"][2] != 0.0 && plateData["ПКО"][2] <= QChex)
                     {
                         PCO_hex = true;
-                        // With two valid replicates, the reference Ct is the mean of the two,
-                        // e.g. 20.0 and 21.0 give 20.5; with only one, it is that replicate's value.
-                        PCO_HEX = plateData["ПКО"][0] != 0.0 && plateData["ПКО"][0] <= QChex ? (plateData["ПКО"][0] + plateData["ПКО"][2]) / 2.0F : plateData["ПКО"][2];
+                        // PCO_HEX still holds the first replicate's Ct when it was valid, 0 otherwise. With
+                        // two valid replicates, the reference Ct is the mean of the two, e.g. 20.0 and
+                        // 21.0 give 20.5; with only one, it is that replicate's value.
+                        PCO_HEX = PCO_HEX != 0 ? (PCO_HEX + plateData["ПКО"][2]) / 2.0F : plateData["ПКО"][2];
                     }
                     if (plateData["ПКО"][3] != 0.0 && plateData["ПКО"][3] <= QCfam)
                     {
                         PCO_fam = true;
-                        PCO_FAM = plateData["ПКО"][1] != 0.0 && plateData["ПКО"][1] <= QCfam ? (plateData["ПКО"][1] + plateData["ПКО"][3]) / 2.0F : plateData["ПКО"][3];
+                        PCO_FAM = PCO_FAM != 0 ? (PCO_FAM + plateData["ПКО"][3]) / 2.0F : plateData["ПКО"][3];
                     }
                     if (!(PCO_hex && PCO_fam && plateData["ПКО"][3] - plateData["ПКО"][2] <= TO))
                         passedPCO = false;
